@@ -25,7 +25,7 @@ namespace UnityEngine {
         public Color color = Color.white;
 
         internal override string State() {
-            return "SpriteRenderer " + sprite?.name + " " + color;
+            return "SpriteRenderer" + Engine.Named(sprite) + " " + color;
         }
     }
 
@@ -83,7 +83,7 @@ namespace UnityEngine {
         }
 
         internal override string State() {
-            return "AudioSource " + clip?.name + (isPlaying ? " playing" : " stopped");
+            return "AudioSource" + Engine.Named(clip) + (isPlaying ? " playing" : " stopped");
         }
     }
 

@@ -159,6 +159,11 @@ namespace UnityEngine {
             return value is float number ? number.ToString("0.##", CultureInfo.InvariantCulture) : value.ToString();
         }
 
+        // An asset's name after a space, or nothing
+        internal static string Named(Object asset) {
+            return asset ? " " + asset.name : "";
+        }
+
         internal static void Destroy(Object target) {
             if (target is GameObject o && !o.prefab && !o.destroyed && !dying.Contains(o)) {
                 dying.Add(o);

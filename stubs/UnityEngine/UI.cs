@@ -18,7 +18,7 @@ namespace UnityEngine.UI {
         public Color color = Color.white;
 
         internal override string State() {
-            return "Image " + sprite?.name + " " + color + (enabled ? " on" : " off");
+            return "Image" + Engine.Named(sprite) + " " + color + (enabled ? " on" : " off");
         }
     }
 
