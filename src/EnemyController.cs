@@ -104,9 +104,13 @@ public class EnemyController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Both sounds play on every hit, including hits that do not kill.
+    /// Both sounds play on every hit, including hits that do not kill. A dying creature takes no
+    /// more hits.
     /// </summary>
     public void TakeDamage(float amount) {
+
+        // Death in effect, nothing happens
+        if (isDead) { return; }
 
         // Play sound
         SoundManager.PlayOneShot(SoundManager.instance.audioAttack);

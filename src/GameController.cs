@@ -542,9 +542,12 @@ public class GameController : MonoBehaviour {
         levelProgressMax = 50 
                          + level * 50;
 
+        // Pacing stops at the tenth level, so both rates stay above zero
+        int pacingLevel = level < 9 ? level : 9;
+
         // Gradually, over ten levels, make monsters show up quicker
         enemyRate = 3
-                  - level * 0.25f;
+                  - pacingLevel * 0.25f;
 
         // Gradually, over ten levels, make monsters move faster
         enemySpeed = 1
@@ -552,7 +555,7 @@ public class GameController : MonoBehaviour {
 
         // Gradually, over ten levels, open new rituals at a faster pace
         ritualRate = 1
-                   - level * 0.1f;
+                   - pacingLevel * 0.1f;
 
     }
 

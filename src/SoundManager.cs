@@ -32,9 +32,11 @@ public class SoundManager : MonoBehaviour {
         // Survives scene loads such as TryAgain's reload.
         DontDestroyOnLoad(gameObject);
 
-        // Only the first instance becomes the singleton; later ones are left unassigned.
+        // Only the first instance becomes the singleton; a later copy removes itself.
         if (instance == null) {
             instance = this;
+        } else {
+            Destroy(gameObject);
         }
 	}
 

@@ -134,6 +134,10 @@ public class JobTests : IDisposable {
         Assert.Equal(0.9f, Game.ritualRate, 3);
         Assert.Equal(2.75f, Game.enemyRate, 3);
         Assert.Equal(1.1f, Game.enemySpeed, 3);
+
+        // Past the tenth level the pacing holds, so prompts and creatures keep coming
+        Game.level = 12;
+        Assert.Equal((0.1f, 0.75f), ((float)Math.Round(Game.ritualRate, 3), Game.enemyRate));
     }
 
     [Fact]
@@ -173,6 +177,9 @@ public class JobTests : IDisposable {
         Engine.Frame(Frame, step.targetKey);
         Engine.Frame(Frame);
         Assert.Equal("die", enemy.GetComponent<Animator>().lastTrigger);
+
+        // A hit on the dying creature leaves no second corpse
+        Game.player2.DoAttack();
         BunnyCorpseController corpse = Assert.Single(Object.FindObjectsOfType<BunnyCorpseController>());
         Engine.Frame(Frame);
         Assert.False(enemy);
@@ -267,6 +274,12 @@ public class JobTests : IDisposable {
         Assert.Equal(100, Game.healthCurrent);
         Assert.False(Game.isGameOver);
         Assert.Empty(Object.FindObjectsOfType<EnemyEndController>());
+
+        // The copy in a reloaded Home scene removes itself
+        SceneManager.LoadScene("Home");
+        Engine.Frame(Frame);
+        Engine.Frame(Frame);
+        Assert.Same(sound, Assert.Single(Object.FindObjectsOfType<SoundManager>()));
     }
 
     [Fact]
