@@ -137,7 +137,8 @@ public class JobTests : IDisposable {
 
         // Past the tenth level the pacing holds, so prompts and creatures keep coming
         Game.level = 12;
-        Assert.Equal((0.1f, 0.75f), ((float)Math.Round(Game.ritualRate, 3), Game.enemyRate));
+        Assert.Equal(0.1f, Game.ritualRate, 3);
+        Assert.Equal(0.75f, Game.enemyRate);
     }
 
     [Fact]
