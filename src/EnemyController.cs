@@ -84,8 +84,8 @@ public class EnemyController : MonoBehaviour {
         );
 
         // Set scale
-        float scccaaaaaleeee = Random.Range(0.7f, 1f);
-        transformComponent.localScale = new Vector3(scccaaaaaleeee, scccaaaaaleeee, scccaaaaaleeee);
+        float scale = Random.Range(0.7f, 1f);
+        transformComponent.localScale = new Vector3(scale, scale, scale);
 
     }
 

@@ -472,8 +472,8 @@ public class GameController : MonoBehaviour {
         rigidbodyComponent.AddForce(new Vector2(Random.Range(-750f, -500f), Random.Range(-200f, 500f)));
 
         // Set scale
-        float scccaaaaaleeee = Random.Range(0.7f, 1f);
-        enemyObject.transform.localScale = new Vector3(scccaaaaaleeee, scccaaaaaleeee, scccaaaaaleeee);
+        float scale = Random.Range(0.7f, 1f);
+        enemyObject.transform.localScale = new Vector3(scale, scale, scale);
 
     }
 
