@@ -504,8 +504,7 @@ public class GameController : MonoBehaviour {
             for (int i = 0; i < heroGibsPrefabs.Length; i++) {
 
                 // Make new gib
-                GameObject heroGibPrefab = heroGibsPrefabs[i];
-                GameObject newGib = Instantiate(heroGibPrefab);
+                GameObject newGib = Instantiate(heroGibsPrefabs[i]);
                 newGib.transform.position = heroGibSpawnPoint.position;
                 newGib.transform.localPosition = new Vector3(newGib.transform.localPosition.x, newGib.transform.localPosition.y, 0);
 
